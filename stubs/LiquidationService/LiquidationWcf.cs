@@ -66,13 +66,13 @@ namespace LiquidationService
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            Dictionary<string, List<object[]>> providers = Providers();
+            object[] delta = (object[])Delta;
             lock (data)
             {
-                List<object[]> rows = Find(ProviderName) ?? (providers[ProviderName] = new List<object[]>());
-                rows.AddRange(((object[])Delta).OfType<object[]>());
+                List<object[]> rows = Find(ProviderName) ?? (Providers()[ProviderName] = new List<object[]>());
+                rows.AddRange(delta.OfType<object[]>());
             }
-            object[] rejected = ((object[])Delta).Where(item => !(item is object[])).ToArray();
+            object[] rejected = delta.Where(item => !(item is object[])).ToArray();
             ErrorCount = rejected.Length;
             return rejected.Length == 0 ? null : rejected;
         }
