@@ -62,13 +62,15 @@ namespace Liquidation
         }
 
         /// <summary>
-        /// Replaces the channel without closing the previous one; only the channel current at
-        /// Dispose time gets closed.
+        /// Replaces the channel; the previous one, often faulted after a dropped session, is
+        /// aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
 
             ServiceWrapper<ILiquidationWcf> wrapperTemporal= new ServiceWrapper<ILiquidationWcf>(valueA, valueB);
             com = wrapperTemporal.Channel;
