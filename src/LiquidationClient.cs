@@ -72,8 +72,7 @@ namespace Liquidation
             if (com != null)
                 ((IClientChannel)com).Abort();
 
-            ServiceWrapper<ILiquidationWcf> wrapperTemporal= new ServiceWrapper<ILiquidationWcf>(valueA, valueB);
-            com = wrapperTemporal.Channel;
+            com = new ServiceWrapper<ILiquidationWcf>(valueA, valueB).Channel;
         }
 
         /// <summary>
@@ -554,9 +553,7 @@ namespace Liquidation
             try
             {
                 object[] vaDataIn = (object[])pDataIN;
-                int err = com.GenerarRMT(vaDataIn);
-   
-                return err;
+                return com.GenerarRMT(vaDataIn);
             }
             catch (FaultException ex)
             {
