@@ -118,7 +118,7 @@ namespace Liquidation
             }
             catch (FaultException ex)
             {
-                throw new COMException(ex.Message); //System.Runtime.InteropServices.COMException
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException ex)
             {
@@ -198,7 +198,7 @@ namespace Liquidation
             }
             catch (FaultException ex)
             {
-                throw new COMException(ex.Message);//System.Runtime.InteropServices.COM
+                throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
