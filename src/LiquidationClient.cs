@@ -32,8 +32,8 @@ namespace Liquidation
         /// The endpoint arguments are kept so that a reconnect builds a new channel to the same
         /// place.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_appServer;
+        private string g_serviceName;
 
         /// <summary>
         /// Shown to the client when a call fails on communication or timeout, in place of the
@@ -52,7 +52,7 @@ namespace Liquidation
         /// Called before ProgramLogin has ever run, it passes a null payload.
         /// </summary>
         private void InicializaServer() {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_appServer, g_serviceName);
             // ProgramLogin answers 0 on communication or timeout failures, so a reconnect that
             // cannot reach the service does not throw here; the retried call then fails on its
             // own.
@@ -67,8 +67,8 @@ namespace Liquidation
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_appServer = valueA;
+            g_serviceName = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
 
