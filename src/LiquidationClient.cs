@@ -20,7 +20,7 @@ namespace Liquidation
         /// Holds the channel built by the last Set_Appserver call; every forwarding method assumes
         /// it is set, so Set_Appserver must run before any other call.
         /// </summary>
-        private ILiquidationWcf com = null;
+        private ILiquidationWcf channel = null;
         /// <summary>
         /// Login payload saved by ProgramLogin so that InicializaServer can log in again with the
         /// same data after a dropped connection.
@@ -69,10 +69,10 @@ namespace Liquidation
         {
             g_appServer = valueA;
             g_serviceName = valueB;
-            if (com != null)
-                ((IClientChannel)com).Abort();
+            if (channel != null)
+                ((IClientChannel)channel).Abort();
 
-            com = new ServiceWrapper<ILiquidationWcf>(valueA, valueB).Channel;
+            channel = new ServiceWrapper<ILiquidationWcf>(valueA, valueB).Channel;
         }
 
         /// <summary>
@@ -80,12 +80,12 @@ namespace Liquidation
         /// </summary>
         public void Dispose()
         {
-            if (com != null)
+            if (channel != null)
             {
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
-                    ((IClientChannel)com).Abort();
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
+                    ((IClientChannel)channel).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                    ((IClientChannel)channel).Close();
             }
         }
 
@@ -103,7 +103,7 @@ namespace Liquidation
             // A failure during the retry propagates raw and is not wrapped in a COMException.
             try
             {
-                object vaAS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object vaAS_ApplyUpdates = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 // A null result goes back to COM as DBNull so the client receives an empty variant
                 // rather than a null reference.
@@ -123,7 +123,7 @@ namespace Liquidation
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object vaAS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object vaAS_ApplyUpdates = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 if (vaAS_ApplyUpdates == null)
                 {
@@ -138,7 +138,7 @@ namespace Liquidation
             catch (TimeoutException ex) 
             {
                 InicializaServer();
-                object vaAS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object vaAS_ApplyUpdates = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 if (vaAS_ApplyUpdates == null)
                 {
@@ -189,7 +189,7 @@ namespace Liquidation
 
             try
             {
-                object vaAS_GetRecord = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vaParams, ref OwnerData);
+                object vaAS_GetRecord = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vaParams, ref OwnerData);
                 // Params is always returned to the caller as "", even though the service may have
                 // changed vaParams by ref.
                 Params = "";
@@ -203,7 +203,7 @@ namespace Liquidation
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                object vaAS_GetRecord = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vaParams, ref OwnerData);
+                object vaAS_GetRecord = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vaParams, ref OwnerData);
                 Params = "";
 
                 return vaAS_GetRecord;
@@ -211,7 +211,7 @@ namespace Liquidation
             catch (System.TimeoutException ex) 
             {
                 InicializaServer();
-                object vaAS_GetRecord = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vaParams, ref OwnerData);
+                object vaAS_GetRecord = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vaParams, ref OwnerData);
                 Params = "";
 
                 return vaAS_GetRecord;
@@ -244,7 +244,7 @@ namespace Liquidation
 
             try
             {
-                return com.AS_DataRequest(ProviderName, vaData);
+                return channel.AS_DataRequest(ProviderName, vaData);
             }
             catch (FaultException ex)
             {
@@ -253,7 +253,7 @@ namespace Liquidation
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, vaData);
+                return channel.AS_DataRequest(ProviderName, vaData);
             }
             catch (System.TimeoutException ex) 
             {
@@ -275,7 +275,7 @@ namespace Liquidation
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -284,7 +284,7 @@ namespace Liquidation
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (System.TimeoutException ex) 
             {
@@ -304,7 +304,7 @@ namespace Liquidation
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -313,7 +313,7 @@ namespace Liquidation
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException ex) 
             {
@@ -335,7 +335,7 @@ namespace Liquidation
             try
             {
 
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 
             }
             catch (FaultException ex)
@@ -345,7 +345,7 @@ namespace Liquidation
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException ex) 
             {
@@ -365,7 +365,7 @@ namespace Liquidation
 
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
 
             }
             catch (FaultException ex)
@@ -398,7 +398,7 @@ namespace Liquidation
                 object[] va_p_data_in = (object[])p_data_in;
 
                 object[] va_p_data_out;
-                int err = com.ProgramLogin(va_p_data_in, out va_p_data_out, out p_txtError);
+                int err = channel.ProgramLogin(va_p_data_in, out va_p_data_out, out p_txtError);
                 p_data_out = va_p_data_out;
                 
                 return err;
@@ -446,7 +446,7 @@ namespace Liquidation
             try
             {
                 object[] vaDataOut;
-                int err = com.Generic(vaDataIn, out vaDataOut);
+                int err = channel.Generic(vaDataIn, out vaDataOut);
                 pDataOUT = vaDataOut;
 
                 return err;
@@ -474,7 +474,7 @@ namespace Liquidation
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
 
             }
             catch (FaultException ex)
@@ -499,7 +499,7 @@ namespace Liquidation
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -526,7 +526,7 @@ namespace Liquidation
                 object[] va_pArrPrograma = (object[])pArrPrograma;
 
                 object[] va_pDataOUT;
-                com.BuscarPathProgramaArreglo(va_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out va_pDataOUT);
+                channel.BuscarPathProgramaArreglo(va_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out va_pDataOUT);
                 pDataOUT = va_pDataOUT;
             }
             catch (FaultException ex)
@@ -553,7 +553,7 @@ namespace Liquidation
             try
             {
                 object[] vaDataIn = (object[])pDataIN;
-                return com.GenerarRMT(vaDataIn);
+                return channel.GenerarRMT(vaDataIn);
             }
             catch (FaultException ex)
             {
@@ -578,7 +578,7 @@ namespace Liquidation
             try
             {
                 object[] vaDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(vaDataIN);
+                channel.AsignaEmpresa(vaDataIN);
             }
             catch (FaultException ex)
             {
@@ -607,7 +607,7 @@ namespace Liquidation
                 object[] vaDataIN = (object[])pDataIN;
 
                 object[] vaDataOut;
-                int err = com.EjecutarSQL(vaDataIN, out vaDataOut, out pStError);
+                int err = channel.EjecutarSQL(vaDataIN, out vaDataOut, out pStError);
                 pDataOUT = vaDataOut;
 
                 return err;
@@ -626,7 +626,7 @@ namespace Liquidation
                 object[] vaDataIN = (object[])pDataIN;
 
                 object[] vaDataOut;
-                int err = com.EjecutarSQL(vaDataIN, out vaDataOut, out pStError);
+                int err = channel.EjecutarSQL(vaDataIN, out vaDataOut, out pStError);
                 pDataOUT = vaDataOut;
 
                 return err;
@@ -638,7 +638,7 @@ namespace Liquidation
                 object[] vaDataIN = (object[])pDataIN;
 
                 object[] vaDataOut;
-                int err = com.EjecutarSQL(vaDataIN, out vaDataOut, out pStError);
+                int err = channel.EjecutarSQL(vaDataIN, out vaDataOut, out pStError);
                 pDataOUT = vaDataOut;
 
                 return err;
